@@ -92,6 +92,8 @@ public class BattleManager : MonoBehaviour
     private bool m_ForceToPlayTutorial;
     
     private bool m_LastStageCleared;
+    public bool LastStageCleared { get { return m_LastStageCleared; } }
+    public bool StoryMode { set { m_InStoryMode = value; } }
     
     private bool m_LanguageInitialized;
     private int m_EnemyHpLevel;

@@ -54,8 +54,7 @@ public class BlockState_Summon : BlockState
                     Manager.Battle.CamCenter - 10.0f,
                     xDirStartPosition,
                     lvUp,
-                    armorUp,
-                    Param.BlockSummon);
+                    armorUp);
 
                 Manager.Battle.AddSpawnCount(1);
             }

@@ -126,7 +126,7 @@ public class EntityManager : EntityManagerEssential
 		return CreateBlock(x, y, color, type, index);
 	}
 
-	public Block CreateBlock(int x, int y, BlockColor color, BlockType type, int index)
+	public Block CreateBlock(int x, int y, BlockColor color, BlockType type, int index = 1)
 	{
 		Block block = new Block();
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using EZObjectPools;
 
 public class HeroListController : MonoBehaviour {
 
@@ -32,7 +31,7 @@ public class HeroListController : MonoBehaviour {
         int badgeCount = 0;
 		for (int i = 0; i < m_Contents.Count; i++) {
 			m_Contents[i].UpdateChanges();
-            badgeCount += m_Contents[i].IsClickable ? 1 : 0;
+            badgeCount += m_Contents[i].IsClickable > 0 ? 1 : 0;
 		}
         m_BadgeLabel.text = string.Format("{0:0}", badgeCount);
         m_LabelTween.gameObject.SetActive(badgeCount > 0);

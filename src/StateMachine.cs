@@ -39,7 +39,7 @@ public class StateMachine
         }
     }
 
-    public Type CurrentState(int layer)
+    public Type CurrentState(int layer = 0)
     {
         if (m_CurrentStates.Count <= layer)
         {
