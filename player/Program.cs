@@ -204,9 +204,10 @@ public static class Program
         sb.AppendLine(string.Format("march: iron {0:0} glory {1:0} run meter {2:0.0}", battle.Iron, Math.Max(0f, battle.Glory), Math.Max(0f, battle.RunMeter)));
         if (battle.m_MyHero != null && !battle.m_IsPreparing)
             sb.AppendLine(string.Format("hero: {0:0}/{1:0}", battle.m_MyHero.m_HitPoint, battle.m_MyHero.m_MaxHitPoint));
+        System.Collections.Generic.List<BattleObject> objects = Scenes.Get<System.Collections.Generic.List<BattleObject>>(ManagerEssential.Entity, "m_BattleObjects");
         sb.AppendLine(string.Format("units: player {0} enemy {1}  panic: {2}",
-            ManagerEssential.Entity.GetBattleObjectsByOwner(BattleOwner.Player, false).Count,
-            ManagerEssential.Entity.GetBattleObjectsByOwner(BattleOwner.Enemy, false).Count,
+            objects.Count(o => o.m_Owner == (int)BattleOwner.Player && o.IsValidTarget),
+            objects.Count(o => o.m_Owner == (int)BattleOwner.Enemy && o.IsValidTarget),
             Manager.Puzzle.IsPanic ? "yes" : "no"));
         PuzzleSlot[,] slots = Manager.Puzzle.m_PuzzleBoard.m_PuzzleSlots;
         for (int y = 4; y >= 0; y--)
@@ -215,7 +216,7 @@ public static class Program
             for (int x = 0; x < 5; x++)
             {
                 Block b = slots[x, y] == null ? null : slots[x, y].m_ReservedBlock;
-                sb.Append(b == null ? "  ..........." : string.Format("  {0,-6}{1,-5}{2}", b.Type, b.Color, b.Index).Substring(0, 13));
+                sb.Append(string.Format(" {0,-15}", b == null ? "." : b.Type + "/" + b.Color + "/" + b.Index));
             }
             sb.AppendLine();
         }

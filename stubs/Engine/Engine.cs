@@ -476,7 +476,18 @@ namespace UnityEngine
         static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {
             foreach (FieldInfo f in Engine.SerializedFields(from.GetType()))
-                f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
+                if (Copyable(f.FieldType))
+                    f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
+        }
+
+        /// <summary>What the engine serializes; other fields keep the clone's own initial value.</summary>
+        static bool Copyable(Type type)
+        {
+            if (type.IsArray)
+                return type.GetArrayRank() == 1 && Copyable(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Copyable(type.GetGenericArguments()[0]);
+            return type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsSerializable && !type.IsGenericType);
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
