@@ -44,6 +44,12 @@ public sealed class GameHost : IDisposable
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
+    /// <summary>Runs a static constructor again (reflection's Invoke skips one that already ran).</summary>
+    static unsafe void RunInitializer(ConstructorInfo initializer)
+    {
+        ((delegate*<void>)initializer.MethodHandle.GetFunctionPointer())();
+    }
+
     /// <summary>Puts every static field of the game and the stand-ins back to its initial value.</summary>
     static void ResetStatics()
     {
@@ -72,7 +78,7 @@ public sealed class GameHost : IDisposable
                         f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null);
                 }
                 if (t.TypeInitializer != null && !fields.Any(f => f.IsInitOnly))
-                    t.TypeInitializer.Invoke(null, null);
+                    RunInitializer(t.TypeInitializer);
             }
         }
     }
