@@ -57,6 +57,7 @@ public sealed class GameHost : IDisposable
         Debug.ErrorCount = 0;
         Debug.LastError = null;
         Input.EndFrame();
+        PlayerPrefs.Reload();
         Assembly[] assemblies = { typeof(Manager).Assembly, typeof(UIButton).Assembly };
         foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
         {
