@@ -409,7 +409,7 @@ namespace UnityEngine
                     return c.m_Done;
                 if (m_Wait is AsyncOperation op)
                     return op.isDone;
-                return !EndOfFrame;
+                return true;
             }
         }
 
