@@ -355,8 +355,6 @@ public class BattleObject : LogicObject
 
         if( m_IsHero )
         {
-            bestIdx  = 0;
-
             float minDist2  = float.MaxValue;
             for( int i = 0; i < targets.Count; ++ i )
             {
