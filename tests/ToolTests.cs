@@ -33,6 +33,11 @@ public class ToolTests : IDisposable
         return go;
     }
 
+    static IEnumerable<Transform> Children(Transform parent)
+    {
+        return Enumerable.Range(0, parent.childCount).Select(parent.GetChild);
+    }
+
     static void Near(Vector3 expected, Vector3 actual)
     {
         Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
@@ -84,7 +89,7 @@ public class ToolTests : IDisposable
             terrains.m_Count = 3;
         });
         Engine.Frame(Program.FRAME);
-        Assert.Equal(new[] { 0f, 2.5f, 5f }, terrains.transform.Cast<Transform>().Where(t => t.name == "Line(Clone)").Select(t => t.localPosition.x));
+        Assert.Equal(new[] { 0f, 2.5f, 5f }, Children(terrains.transform).Where(t => t.name == "Line(Clone)").Select(t => t.localPosition.x));
         Assert.Equal(0, Debug.ErrorCount);
     }
 
@@ -121,7 +126,7 @@ public class ToolTests : IDisposable
         Near(new Vector3(3, 0.25f, 0), line.m_LineCircles[3].transform.localPosition);
         line.m_SegmentCount = 2;
         line.Draw();
-        Assert.Equal(2, line.transform.Cast<Transform>().Count(t => t.name == "Dot(Clone)"));
+        Assert.Equal(2, Children(line.transform).Count(t => t.name == "Dot(Clone)"));
         Assert.Equal(0, Debug.ErrorCount);
     }
 

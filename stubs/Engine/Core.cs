@@ -47,18 +47,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, typeof(T)); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, typeof(T)); }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, null, typeof(T));
-            Transform t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
@@ -70,9 +58,7 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return Engine.FindAll(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindAll(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Engine.FindAll(type).ToArray(); }
     }
 
     public class GameObject : Object
@@ -81,9 +67,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_Kept;
         internal bool m_IsPrefab;
-
-        public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
 
@@ -143,17 +126,6 @@ namespace UnityEngine
             return Engine.Subtree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                    return c;
-            }
-            return default(T);
-        }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -175,15 +147,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour && !c.m_Destroyed)
                     Engine.Call(c, methodName, value);
         }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in Engine.Subtree(this))
-                if (g.activeInHierarchy)
-                    g.SendMessage(methodName, value, options);
-        }
     }
 
     public class Component : Object
@@ -192,19 +155,14 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
         internal override string GetName() { return m_GameObject.name; }
         internal override void SetName(string value) { m_GameObject.name = value; }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -248,28 +206,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            Coroutine c = StartCoroutine((IEnumerator)Engine.Call(this, methodName, value));
-            if (c != null)
-                c.m_Name = methodName;
-            return c;
+            return StartCoroutine((IEnumerator)Engine.Call(this, methodName, value));
         }
-
-        public void StopCoroutine(string methodName) { Engine.s_Coroutines.ForEach(c => { if (c.m_Owner == this && c.m_Name == methodName) c.m_Done = true; }); }
-        public void StopCoroutine(IEnumerator routine) { Engine.s_Coroutines.ForEach(c => { if (c.m_Owner == this && c.m_Root == routine) c.m_Done = true; }); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-        public void StopAllCoroutines() { Engine.s_Coroutines.ForEach(c => { if (c.m_Owner == this) c.m_Done = true; }); }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)).m_Name = "Invoke:" + methodName; }
-        public void CancelInvoke() { Engine.s_Coroutines.ForEach(c => { if (c.m_Owner == this && c.m_Name != null && c.m_Name.StartsWith("Invoke:")) c.m_Done = true; }); }
-        public void CancelInvoke(string methodName) { StopCoroutine("Invoke:" + methodName); }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.Call(this, methodName, null);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -277,7 +215,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] internal Vector3 m_LocalPosition;
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -294,7 +232,6 @@ namespace UnityEngine
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 
         public Vector3 position
         {
@@ -307,8 +244,6 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
@@ -355,7 +290,6 @@ namespace UnityEngine
             Engine.ActivationChanged(subtree, before);
         }
 
-        public void Translate(Vector3 translation) { position = position + translation; }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up); }
     }
@@ -373,17 +307,13 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
     }
 
     /// <summary>One running coroutine: a stack of enumerators and what the top one waits for.</summary>
     public class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal string m_Name;
         internal bool m_Done;
         internal object m_Wait;
         internal float m_WakeTime;
@@ -391,7 +321,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Root = routine;
             m_Done = routine == null;
             if (routine != null)
                 m_Stack.Push(routine);

@@ -26,7 +26,6 @@ namespace UnityEngine
 
         public static int loadedLevel { get; private set; } = -1;
         public static bool isLoadingLevel { get { return s_PendingLevel >= 0; } }
-        public static int frameCount { get; private set; }
         public static bool quitRequested { get; internal set; }
 
         /// <summary>Registers the code that builds level n (the stand-in for a scene file).</summary>
@@ -55,7 +54,6 @@ namespace UnityEngine
             s_Building = null;
             s_PendingLevel = -1;
             loadedLevel = -1;
-            frameCount = 0;
             quitRequested = false;
             Time.time = 0f;
             Time.deltaTime = 0f;
@@ -96,7 +94,6 @@ namespace UnityEngine
         /// <summary>One frame: Start, Update, coroutines, LateUpdate, end of frame, destroys, level load.</summary>
         public static void Frame(float deltaTime)
         {
-            frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             foreach (Behaviour b in Behaviours())
@@ -435,8 +432,6 @@ namespace UnityEngine
             {
                 GameObject copy = new GameObject(src == original ? src.name + "(Clone)" : src.name);
                 copy.m_ActiveSelf = src.m_ActiveSelf;
-                copy.tag = src.tag;
-                copy.layer = src.layer;
                 copy.hideFlags = src.hideFlags;
                 map[src] = copy;
                 map[src.transform] = copy.transform;

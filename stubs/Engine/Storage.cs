@@ -10,7 +10,7 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine
 {
     /// <summary>
-    /// Int, float and string settings kept as one JSON object in
+    /// Int and float settings kept as one JSON object in
     /// persistentDataPath/PlayerPrefs.json, read on first use and written on every Set.
     /// </summary>
     public static class PlayerPrefs
@@ -52,23 +52,12 @@ namespace UnityEngine
             return value != null && value.Type == JTokenType.Float ? (float)value : defaultValue;
         }
 
-        public static string GetString(string key, string defaultValue = "")
-        {
-            JToken value = Values[key];
-            return value != null && value.Type == JTokenType.String ? (string)value : defaultValue;
-        }
-
         public static void SetInt(string key, int value)
         {
             Set(key, new JValue(value));
         }
 
         public static void SetFloat(string key, float value)
-        {
-            Set(key, new JValue(value));
-        }
-
-        public static void SetString(string key, string value)
         {
             Set(key, new JValue(value));
         }
