@@ -43,9 +43,8 @@ namespace UnityEngine
         public override int GetHashCode() { return GetInstanceID(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, typeof(GameObject)); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, typeof(T)); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, typeof(T)); }
+        public static GameObject Instantiate(GameObject original) { return Cloner.Clone(original, null); }
+        public static GameObject Instantiate(GameObject original, Transform parent) { return Cloner.Clone(original, parent); }
 
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
@@ -95,16 +94,11 @@ namespace UnityEngine
             }
         }
 
-        internal bool IsPrefab { get { return transform.root.gameObject.m_IsPrefab; } }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value)
                 return;
-            List<GameObject> subtree = Engine.Subtree(this);
-            bool[] before = subtree.Select(g => g.activeInHierarchy).ToArray();
-            m_ActiveSelf = value;
-            Engine.ActivationChanged(subtree, before);
+            Engine.ChangeActivation(this, () => m_ActiveSelf = value);
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -273,21 +267,21 @@ namespace UnityEngine
                 return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
-            List<GameObject> subtree = Engine.Subtree(gameObject);
-            bool[] before = subtree.Select(g => g.activeInHierarchy).ToArray();
-            if (m_Parent != null)
-                m_Parent.m_Children.Remove(this);
-            m_Parent = newParent;
-            if (newParent != null)
-                newParent.m_Children.Add(this);
-            if (worldPositionStays)
+            Engine.ChangeActivation(gameObject, () =>
             {
-                position = pos;
-                rotation = rot;
-                Vector3 ps = m_Parent == null ? Vector3.one : m_Parent.lossyScale;
-                m_LocalScale = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
-            }
-            Engine.ActivationChanged(subtree, before);
+                if (m_Parent != null)
+                    m_Parent.m_Children.Remove(this);
+                m_Parent = newParent;
+                if (newParent != null)
+                    newParent.m_Children.Add(this);
+                if (worldPositionStays)
+                {
+                    position = pos;
+                    rotation = rot;
+                    Vector3 ps = m_Parent == null ? Vector3.one : m_Parent.lossyScale;
+                    m_LocalScale = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
+                }
+            });
         }
 
         public void LookAt(Transform target) { LookAt(target.position); }

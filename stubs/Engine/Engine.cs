@@ -76,9 +76,7 @@ namespace UnityEngine
             foreach (Component c in built)
                 if (!c.m_Destroyed && c.gameObject.activeInHierarchy)
                     Awaken(c);
-            foreach (Component c in s_Components.ToList())
-                if (c is MonoBehaviour && !c.m_Destroyed && c.gameObject.activeInHierarchy)
-                    Call(c, "OnLevelWasLoaded", level);
+            SendToAll("OnLevelWasLoaded", level);
             if (s_PendingOperation != null)
                 s_PendingOperation.isDone = true;
             s_PendingOperation = null;
@@ -196,6 +194,15 @@ namespace UnityEngine
             Call(b, "Awake", null);
             if (b.m_Enabled && !b.m_Destroyed && b.gameObject.activeInHierarchy)
                 Call(b, "OnEnable", null);
+        }
+
+        /// <summary>Makes a change that may activate or deactivate root's hierarchy, then sends what changed.</summary>
+        internal static void ChangeActivation(GameObject root, Action change)
+        {
+            List<GameObject> subtree = Subtree(root);
+            bool[] before = subtree.Select(g => g.activeInHierarchy).ToArray();
+            change();
+            ActivationChanged(subtree, before);
         }
 
         internal static void ActivationChanged(List<GameObject> subtree, bool[] before)
@@ -343,18 +350,13 @@ namespace UnityEngine
                     continue;
                 Type type = f.FieldType;
                 if (type == typeof(GameObject))
-                {
-                    GameObject child = new GameObject(f.Name);
-                    child.transform.SetParent(c.transform, false);
-                    f.SetValue(c, child);
-                }
+                    f.SetValue(c, Child(f.Name, c.transform));
                 else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                 {
                     Component found = FindInParents(c.transform, type);
                     if (found == null)
                     {
-                        GameObject child = new GameObject(f.Name);
-                        child.transform.SetParent(c.transform, false);
+                        GameObject child = Child(f.Name, c.transform);
                         found = type == typeof(Transform) ? child.transform : child.AddComponent(type);
                     }
                     f.SetValue(c, found);
@@ -362,6 +364,14 @@ namespace UnityEngine
                 else if (!typeof(Object).IsAssignableFrom(type))
                     f.SetValue(c, EmptyValue(type, 0));
             }
+        }
+
+        /// <summary>A blank object under parent (at the root when parent is null).</summary>
+        internal static GameObject Child(string name, Transform parent)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent, false);
+            return child;
         }
 
         static Component FindInParents(Transform t, Type type)
@@ -398,34 +408,12 @@ namespace UnityEngine
     /// <summary>Instantiate: clones a hierarchy and points references inside it at the clones.</summary>
     static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, Type fallback)
+        /// <summary>A clone of original's hierarchy under parent; a missing (null) prefab gives a blank object.</summary>
+        internal static GameObject Clone(GameObject original, Transform parent)
         {
             if (original == null)
-            {
-                GameObject blank = new GameObject("New Game Object");
-                if (parent != null)
-                    blank.transform.SetParent(parent, false);
-                if (typeof(Component).IsAssignableFrom(fallback) && fallback != typeof(Transform))
-                    return blank.AddComponent(fallback);
-                return fallback == typeof(Transform) ? blank.transform : blank;
-            }
-            if (original is GameObject go)
-                return CloneHierarchy(go, parent);
-            if (original is Component comp)
-            {
-                Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-                CloneHierarchy(comp.gameObject, parent, map);
-                return map[comp];
-            }
-            Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance), 0);
-            copy.m_Name = original.m_Name + "(Clone)";
-            return copy;
-        }
-
-        static GameObject CloneHierarchy(GameObject original, Transform parent, Dictionary<Object, Object> map = null)
-        {
-            map = map ?? new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+                return Engine.Child("New Game Object", parent);
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             List<GameObject> sources = Engine.Subtree(original);
             List<Component> created = new List<Component>();
             foreach (GameObject src in sources)

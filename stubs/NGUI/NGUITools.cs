@@ -6,7 +6,7 @@ public static class NGUITools
     /// <summary>Instantiates the prefab (a blank object when it is missing) as a child of parent, with local position, rotation and scale reset.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject child = Object.Instantiate<GameObject>(prefab, parent.transform);
+        GameObject child = Object.Instantiate(prefab, parent.transform);
         child.transform.localPosition = Vector3.zero;
         child.transform.localRotation = Quaternion.identity;
         child.transform.localScale = Vector3.one;
