@@ -61,7 +61,7 @@ public static class Program
         switch (w[0])
         {
             case "wait":
-                if (w.Length != 2 || !float.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) || v < 0)
+                if (w.Length != 2 || !Number(w[1], out v) || v < 0)
                     return null;
                 Engine.Run(v, FRAME);
                 return "";
@@ -94,7 +94,7 @@ public static class Program
                 return open == null ? "nothing to close\n" : Click(open);
             case "bgm":
             case "sfx":
-                if (w.Length != 2 || !float.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) || v < 0 || v > 1)
+                if (w.Length != 2 || !Number(w[1], out v) || v < 0 || v > 1)
                     return null;
                 MenuUIController menu = UnityEngine.Object.FindObjectOfType<MenuUIController>();
                 UISlider slider = menu == null ? null : Scenes.Get<UISlider>(menu, w[0] == "bgm" ? "m_BGMVolumeBar" : "m_SFXVolumeBar");
@@ -156,6 +156,11 @@ public static class Program
                 return w.Length == 1 ? Labels() : null;
         }
         return null;
+    }
+
+    static bool Number(string word, out float value)
+    {
+        return float.TryParse(word, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
     }
 
     /// <summary>Taps a button of the scene, as a touch on it would.</summary>
