@@ -129,11 +129,11 @@ public static class Program
                 if (w.Length < 2)
                     return null;
                 UIPopupList popup = Scenes.Get<UIPopupList>(Manager.Battle, w[0] == "mode" ? "m_ModePopupList" : "m_LanguagePopupList");
+                if (!popup.gameObject.activeInHierarchy)
+                    return "the " + w[0] + " popup is not on screen\n";
                 string item = popup.items.FirstOrDefault(i => string.Equals(i, string.Join(" ", w.Skip(1)), StringComparison.OrdinalIgnoreCase));
                 if (item == null)
                     return w[0] + " choices: " + string.Join(", ", popup.items) + "\n";
-                if (!popup.gameObject.activeInHierarchy)
-                    return "the " + w[0] + " popup is not on screen\n";
                 popup.value = item;
                 return "";
             case "lastresult":
