@@ -59,6 +59,7 @@ public class FlowTests
         {
             game.Run("skip");
             Assert.False(game.Field<UIPopupList>(Manager.Battle, "m_ModePopupList").gameObject.activeSelf);
+            Assert.Equal("the mode popup is not on screen\n", game.Run("mode Story"));
             DataManagerEssential.Saves.AddResource(ResourceCode.Iron, 120);
             DataManagerEssential.Saves.AddResource(ResourceCode.Glory, 45);
             PlayerPrefs.SetInt("TutorialPlayed", 1);
@@ -70,6 +71,7 @@ public class FlowTests
             Assert.True(mode.gameObject.activeInHierarchy);
             Assert.Equal(new[] { "Tutorial", "Story" }, mode.items);
             Assert.Equal("Story", mode.value);
+            Assert.Equal("mode choices: Tutorial, Story\n", again.Run("mode Nonsense"));
             Assert.Equal(0, Debug.ErrorCount);
 
             DataManagerEssential.Saves.m_StagesClears[13] = true;
