@@ -99,7 +99,6 @@ public class AudioManager : MonoBehaviour
             // m_AudioNames and m_AudioClips are parallel lists, so the same index must refer to
             // the same effect in both.
             int index = m_AudioNames.FindIndex(obj => obj == audioName);
-            m_AudioSource.loop = false;
 
             if (index >= 0)
                 m_AudioSource.PlayOneShot(m_AudioClips[index]);
@@ -116,8 +115,7 @@ public class AudioManager : MonoBehaviour
         if (index >= 0)
         {
             m_AudioSource.Stop();
-            // Loops share m_AudioSource with one-shots. PlayOneShot sets loop back to false on
-            // this same source.
+            // Loops share m_AudioSource with one-shots. PlayOneShot leaves the loop playing.
             m_AudioSource.loop = true;
             m_AudioSource.clip = m_AudioClips[index];
             m_AudioSource.Play();

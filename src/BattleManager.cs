@@ -965,10 +965,7 @@ public class BattleManager : MonoBehaviour
     
     public void DoubleResult()
     {
-        if (PlayUnityVideoAd())
-        {
-            m_ResultController.ConfirmDoubled();
-        }
+        PlayUnityVideoAd(m_ResultController.ConfirmDoubled);
     }
     
     public void OnEnemyCleared()
@@ -1036,7 +1033,7 @@ public class BattleManager : MonoBehaviour
         }
     }
     
-    static bool PlayUnityVideoAd ()
+    static bool PlayUnityVideoAd (Action onFinished)
     {
         if(Advertisement.IsReady ("rewardedVideoZone"))
         {
@@ -1049,6 +1046,7 @@ public class BattleManager : MonoBehaviour
                     {
                         case ShowResult.Finished:
                             resultBool = true;
+                            onFinished();
                             break;
                             
                         case ShowResult.Skipped:

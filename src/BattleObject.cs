@@ -326,7 +326,7 @@ public class BattleObject : LogicObject
         float blockAggro    = ( target.m_CanAttack ) ? 0f : 100f;
 
         aggro   += blockAggro;
-        aggro   += target.m_AggroMultiplier;
+        aggro   *= target.m_AggroMultiplier;
 
         return aggro;
     }

@@ -108,8 +108,8 @@ public class BlockArmyVisual : MonoBehaviour {
                 SummonData data = m_Block.m_SummonData[m_Childs.Count];
                 GearProfile gearProfile;
                 UnitProfile unitProfile;
-                if (DataManagerEssential.Profiles.m_GearProfileDicts.TryGetValue(data.m_GearIndex, out gearProfile))
-                    if (DataManagerEssential.Profiles.m_UnitProfileDicts.TryGetValue(gearProfile.m_UnitIndex, out unitProfile))
+                if (DataManagerEssential.Profiles.m_GearProfileDicts.TryGetValue(data.m_GearIndex, out gearProfile)
+                    && DataManagerEssential.Profiles.m_UnitProfileDicts.TryGetValue(gearProfile.m_UnitIndex, out unitProfile))
                     {
                         GameObject child = NGUITools.AddChild(gameObject, unitProfile.m_OnBoardPrefab);
                         m_Childs.Add(child);
@@ -120,6 +120,8 @@ public class BlockArmyVisual : MonoBehaviour {
                             _ani.Play();
                         }
                     }
+                else
+                    break;
 
             }
         }

@@ -31,7 +31,7 @@ public class DelivererObjectState_Alive : DelivererObjectState
         if( m_Object.m_UpdateTarget && m_Object.m_Target != null && m_Object.m_Target.IsValidTarget )
         {
             m_Object.m_TargetPosition   = m_Object.m_Target.Position;
-            m_Object.m_InitialLength    = Mathf.Max( m_Object.m_InitialLength, Vector2.Distance( m_Object.m_TargetPosition, m_Object.m_Target.Position ) );
+            m_Object.m_InitialLength    = Mathf.Max( m_Object.m_InitialLength, Vector2.Distance( m_Object.m_Position, m_Object.m_Target.Position ) );
         }
 
         float dist  = Vector2.Distance( m_Object.m_Position, m_Object.m_TargetPosition );

@@ -79,7 +79,7 @@ public class EndingController : UnityEngine.MonoBehaviour
             {
                 // The full text is shown; hold it until the timer passes TEXT_HOLDTIME, then load
                 // the next key.
-                this.m_TextHoldTimer += Time.deltaTime;
+                this.m_TextHoldTimer += TEXT_TIME;
                 if (this.m_TextHoldTimer > TEXT_HOLDTIME)
                 {
                     this.ProceedNextText();

@@ -616,7 +616,7 @@ public class EntityManager : EntityManagerEssential
 			while (m_CreateQueue.Count > 0)
 			{
 				CreateQueueItem queue = m_CreateQueue.Dequeue();
-				CreateBattleObject(queue.m_ProfId, queue.m_Owner, queue.m_Pos);
+				CreateBattleObject(queue.m_ProfId, queue.m_Owner, queue.m_Pos, queue.m_HitPointLv, queue.m_StrLv);
 			}
 
 			int lastTick = 0;

@@ -88,9 +88,7 @@ public class InBattleUIController : MonoBehaviour
 		for (int i=0;i<m_GlobalBuffIcons.Count;i++){
 			GlobalBuff globalBuff = Manager.Battle.GetGlobalBuff((GlobalBuffType)i);
 			float mult = globalBuff.GetMultiplier ();
-			if (mult == 1f) {
-				m_GlobalBuffIcons [i].gameObject.SetActive (false);
-			}
+			m_GlobalBuffIcons [i].gameObject.SetActive (mult != 1f);
 			m_GlobalBuffIcons[i].UpdateContents(globalBuff);
 		}
 	}
@@ -248,6 +246,7 @@ public class InBattleUIController : MonoBehaviour
 		m_HeroHole.transform.localPosition = posGap;
 		m_HeroDeathCinematic.SetActive(true);
 		m_HeroHoleSize = HeroHoleLargeSize;
+		m_HeroHoleTimer = 0;
 	}
 
 	public void SetRunMeterLabel(float amount)

@@ -204,7 +204,10 @@ public class NGUIBlockVisual : MonoBehaviour {
                 {
                     GearProfile gearProfile = DataManagerEssential.Profiles.Gear(index);
                     if (gearProfile != null)
+                    {
                         ChangeIcon(gearProfile.m_SpriteName);
+                        break;
+                    }
                 }
                 ChangeIcon("Anvil");
                 break;

@@ -22,6 +22,7 @@ public class OpeningController : MonoBehaviour
 
 		// play animation now
 		PlayNextAnim ();
+		ShowNextText ();
 	}
 
 	void PlayNextAnim()

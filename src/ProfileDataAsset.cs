@@ -113,7 +113,7 @@ public class ProfileDataAsset : ProfileDataAssetEssential {
 			m_Current.Init();
 		} else {
 			#if UNITY_EDITOR
-			m_Current = UnityEditor.AssetDatabase.LoadAssetAtPath(m_ProjectFolderPath + m_EditorAssetPath, typeof(ProfileDataAsset)) as ProfileDataAsset;
+			m_Current = UnityEditor.AssetDatabase.LoadAssetAtPath(m_EditorAssetPath, typeof(ProfileDataAsset)) as ProfileDataAsset;
 			#endif
 		}
 		return (m_Current as ProfileDataAsset);

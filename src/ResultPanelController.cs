@@ -137,7 +137,7 @@ public class ResultPanelController : MonoBehaviour
 
                 m_ButtonsContents.SetActive(true);
             }
-            if(m_Step > 3 && m_LastStep <= 3)
+            if(m_Step > 4 && m_LastStep <= 4)
             {
                 m_ShowIron = m_TargetIron;
                 m_ShowGlory = m_TargetGlory;

@@ -156,6 +156,7 @@ public class StateMachine
             if (state != null)
             {
                 SetState(state);
+                i = Math.Min(i, m_CurrentStates.Count);
             }
         }
     }

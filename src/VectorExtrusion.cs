@@ -78,11 +78,14 @@ public class VectorLine : MonoBehaviour
             circle.transform.localScale = Vector3.one;
             m_LineCircles.Add(circle);
         }
+        UpdateLineShape();
     }
 
     [ExecuteInEditMode]
     void Update()
     {
+        if (m_MidPoint == null || m_EndPoint == null)
+            return;
         // IsModified refreshes its cached values when read. With ||, the end point is not read in
         // a frame when the mid point changed, so it can report a change and rebuild again next
         // frame.

@@ -35,11 +35,10 @@ public class FlowTests
         using (GameHost game = new GameHost())
         {
             UILabel label = game.Field<UILabel>(UnityEngine.Object.FindObjectOfType<OpeningController>(), "m_OpeningTextLabel");
-            Assert.True(string.IsNullOrEmpty(label.text));
             foreach (string key in new[] { "TEXT_OPENING_1", "TEXT_OPENING_2", "TEXT_OPENING_3", "TEXT_OPENING_4" })
             {
                 string line = Localization.Get(key);
-                game.Run("tap", "wait 0.2");
+                game.Run(key == "TEXT_OPENING_1" ? "wait 0" : "tap", "wait 0.2");   // the first line types with no tap
                 Assert.True(label.text.Length > 1 && label.text.Length < line.Length && line.StartsWith(label.text), label.text);
                 game.Run("tap", "wait 0.1");
                 Assert.Equal(line, label.text);

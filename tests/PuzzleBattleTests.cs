@@ -213,6 +213,13 @@ public class BattleTests
             Assert.All(village, u => Assert.Equal(typeof(BattleObjectState_ReadyToRemove), u.CurrentState()));
             Assert.Equal(200, Manager.Battle.m_MyHero.m_HitPoint);    // regenerated
             Assert.True(Manager.Battle.RunMeter > 60);                  // marching on
+
+            Scenes.Set(Manager.Battle, "m_EnemyHpLevel", 2);
+            Play.Unit(109, BattleOwner.Enemy, Manager.Battle.m_MyHero.Position.x + 8).ExecuteSkillEffect();   // the engineer raises a wall
+            game.Run("wait 0.1");
+            BattleObject wall = Play.Units(BattleOwner.Enemy).Single(u => u.m_ProfileIndex != 109);
+            UnitProfile walls = DataManagerEssential.Profiles.Unit(wall.m_ProfileIndex);
+            Assert.Equal(walls.m_HitpointMax + 2 * walls.m_HitpointBonus, wall.m_MaxHitPoint);
             Assert.Equal(0, Debug.ErrorCount);
         }
     }
@@ -315,17 +322,17 @@ public class BattleTests
             BattleObject near = Play.Unit(106, BattleOwner.Enemy, 2);
             BattleObject far = Play.Unit(106, BattleOwner.Enemy, 3);
             ManagerEssential.Entity.BuildSearchList(2, true);
-            Assert.Equal(1 + 100 + 1, soldier.CalcAggro(wall));   // distance² + cannot attack + multiplier
-            Assert.Equal(4 + 1, soldier.CalcAggro(near));
+            Assert.Equal(1 + 100, soldier.CalcAggro(wall));   // (distance² + cannot attack) x multiplier
+            Assert.Equal(4, soldier.CalcAggro(near));
             Assert.True(soldier.FindTarget());
             Assert.Same(near, soldier.m_Target);
 
             for (int i = 0; i < 3; i++)
                 near.DeclareAttack(Play.Unit(11, BattleOwner.Player, 0));
-            Assert.Equal(4 + 9 + 1, soldier.CalcAggro(near));      // other attackers², not itself
+            Assert.Equal(4 + 9, soldier.CalcAggro(near));      // other attackers², not itself
             Assert.True(soldier.FindTarget());
             Assert.Same(far, soldier.m_Target);
-            Assert.Equal(9 + 0 + 1, soldier.CalcAggro(far));
+            Assert.Equal(9 + 0, soldier.CalcAggro(far));
 
             BattleObject ranger = Play.Unit(2, BattleOwner.Player, 0);   // bow: minimum range 2
             ranger.m_IsHero = true;
@@ -522,6 +529,7 @@ public class StateMachineTests
     class Other : Counted { }
     class Upper : Counted { public Upper() { m_Layer = 1; } }
     class Top : Counted { public Top() { m_Layer = 2; } }
+    class Fall : Top { public override Type OnState() { return typeof(Ground); } }
 
     [Fact]
     public void ALowerLayerChangeEndsTheLayersAboveAndEndedStatesAreReused()
@@ -551,6 +559,11 @@ public class StateMachineTests
         b.SetState(typeof(Other), true);
         b.SetState(typeof(Top));                // layer 2 over a single layer
         Assert.Equal(errors + 1, Debug.ErrorCount);
+
+        b.SetState(typeof(Upper));
+        b.SetState(typeof(Fall));
+        b.OnUpdate();                           // layer 2 hands over to layer 0
+        Assert.Equal(new[] { "0:" + typeof(Ground) }, b.StateString);
     }
 }
 
@@ -617,7 +630,7 @@ public class ViewTests
             Assert.Equal("1110001", connectors(0, 1));   // right, top, right+top, and the top-right corner
             Assert.Equal("0000010", connectors(1, 2));   // left+bottom
             Assert.Equal("0000000", connectors(2, 1));
-            string[] icons = { "Grave", "BlockBoss", "Ingot_2", "Wheat_3", "Anvil", "Man", "ArmyFlag", "Wheat_5" };
+            string[] icons = { "Grave", "BlockBoss", "Ingot_2", "Wheat_3", "Unit_Spearman", "Man", "ArmyFlag", "Wheat_5" };
             int[] heights = { 5, 30, 25, 25, 10, 10, 25, 40 };
             int[,] at = { { 0, 0 }, { 1, 0 }, { 2, 0 }, { 3, 0 }, { 0, 1 }, { 2, 1 }, { 3, 1 }, { 4, 1 } };
             for (int i = 0; i < icons.Length; i++)
@@ -630,6 +643,9 @@ public class ViewTests
             Assert.True(army.gameObject.activeSelf);
             Assert.Equal(2, army.transform.childCount);
             Assert.True(Vector3.Distance(new Vector3(-19, -30, -1), army.transform.GetChild(0).localPosition) < 0.01f);   // bottom left
+            Play.Slots[3, 1].m_ReservedBlock.m_SummonData.Add(new SummonData { m_GearIndex = 99 });   // a gear the profiles lack
+            Assert.True(System.Threading.Tasks.Task.Run(() => game.Run("wait 0.1")).Wait(10000));
+            Assert.Equal(2, army.transform.childCount);
 
             Vector3 start = view(4, 1).transform.localPosition;
             game.Run("press 4 1");

@@ -260,10 +260,13 @@ public class ScreenTests
             Engine.Frame(Program.FRAME);
             audio.PlayOneShot("Iron@Collect");
             Assert.Equal(8, audio.m_AudioSource.oneShotCount);
+            audio.PlayLoop("House@Collect");
+            audio.PlayOneShot("Iron@Collect");                // an effect over a loop keeps it looping
+            Assert.True(audio.m_AudioSource.loop && audio.m_AudioSource.isPlaying);
 
             game.Run("menu", "tab 0", "sfx 0", "close", "menu");
             audio.PlayOneShot("Iron@Collect");
-            Assert.Equal(8, audio.m_AudioSource.oneShotCount);
+            Assert.Equal(9, audio.m_AudioSource.oneShotCount);
             Assert.Equal(0, Debug.ErrorCount);
         }
     }

@@ -113,6 +113,8 @@ public class ToolTests : IDisposable
             end.m_LeftHandle.transform.localPosition = new Vector3(0, -1, 0);
             line.m_EndPoint = end;
         });
+        new GameObject("Bare").AddComponent<VectorLine>().m_MidPoint = null;   // just added: no anchors until a Draw
+        Engine.Frame(Program.FRAME);
         line.Draw();
         Engine.Frame(Program.FRAME);
         // At t = 0.5 a cubic Bezier sits at (p0 + 3 p1 + 3 p2 + p3) / 8.
