@@ -644,7 +644,9 @@ public class ViewTests
             Assert.Equal(2, army.transform.childCount);
             Assert.True(Vector3.Distance(new Vector3(-19, -30, -1), army.transform.GetChild(0).localPosition) < 0.01f);   // bottom left
             Play.Slots[3, 1].m_ReservedBlock.m_SummonData.Add(new SummonData { m_GearIndex = 99 });   // a gear the profiles lack
-            Assert.True(System.Threading.Tasks.Task.Run(() => game.Run("wait 0.1")).Wait(10000));
+            System.Threading.Thread frames = new System.Threading.Thread(() => game.Run("wait 0.1")) { IsBackground = true };
+            frames.Start();
+            Assert.True(frames.Join(10000));   // the frames end
             Assert.Equal(2, army.transform.childCount);
 
             Vector3 start = view(4, 1).transform.localPosition;
