@@ -30,7 +30,7 @@ public class BattleAliveState_Idle : BattleAliveState
                 if (m_Timer > 1)
                 {
                     m_Timer = 0;
-                    if (m_Object.Position.x < Manager.Battle.CamCenter - m_Object.m_WeaponProfile.m_AttackRangeMin + 4.0f)
+                    if (m_Object.Position.x < Manager.Battle.CamCenter - m_Object.m_WeaponProfile.m_AttackRangeMin + GameConstants.FIELD_SAFE_RANGE)
                         return typeof(BattleAliveState_Move);
                 }
             }
@@ -45,11 +45,11 @@ public class BattleAliveState_Idle : BattleAliveState
             {
                 // Owner 2 walks in when more than 10 units right of centre and dashes when more
                 // than 10 left.
-                if(m_Object.Position.x > Manager.Battle.CamCenter + 10)
+                if(m_Object.Position.x > Manager.Battle.CamCenter + GameConstants.FIELD_RIGHT_END)
                 {
                     return typeof(BattleAliveState_Move);
                 }
-                else if (m_Object.Position.x < Manager.Battle.CamCenter - 10)
+                else if (m_Object.Position.x < Manager.Battle.CamCenter - GameConstants.FIELD_SUMMON_POINT)
                 {
                     return typeof(BattleAliveState_Dash);
                 }

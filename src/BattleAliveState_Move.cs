@@ -17,7 +17,7 @@ public class BattleAliveState_Move : BattleAliveState
         base.OnBegin();
         m_Object.Visual.SetAnimState("walk", true);
         // Fills the neighbour list at once so it is ready before this unit's first refresh tick.
-        m_Object.m_CollidingObjects = ManagerEssential.Entity.GetBattleObjectInCircle((BattleOwner)m_Object.m_Owner, m_Object.Position, 0.25f);
+        m_Object.m_CollidingObjects = ManagerEssential.Entity.GetBattleObjectInCircle((BattleOwner)m_Object.m_Owner, m_Object.Position, GameConstants.COLLIDING_SIZE);
         ++m_MoveCounter;
         m_MyMoveIndex = m_MoveCounter % 4;
     }
@@ -50,7 +50,7 @@ public class BattleAliveState_Move : BattleAliveState
         {
             // Each mover re-queries only on ticks matching its index, so about a quarter of movers
             // query per tick.
-            m_Object.m_CollidingObjects = ManagerEssential.Entity.GetBattleObjectInCircle((BattleOwner)m_Object.m_Owner, m_Object.Position, 0.25f);
+            m_Object.m_CollidingObjects = ManagerEssential.Entity.GetBattleObjectInCircle((BattleOwner)m_Object.m_Owner, m_Object.Position, GameConstants.COLLIDING_SIZE);
         }
         if (m_Object.m_IsHero)
         {
@@ -79,7 +79,7 @@ public class BattleAliveState_Move : BattleAliveState
         }
 
         // For example, CamCenter 20 and AttackRangeMax 3 keep x within [13, 20].
-        float leftCenter = Manager.Battle.CamCenter - 4 - m_Object.m_WeaponProfile.m_AttackRangeMax;
+        float leftCenter = Manager.Battle.CamCenter - GameConstants.FIELD_SAFE_RANGE - m_Object.m_WeaponProfile.m_AttackRangeMax;
         float rightCenter = Manager.Battle.CamCenter;
 
         targetPosition.x = Mathf.Clamp(targetPosition.x, leftCenter, rightCenter);

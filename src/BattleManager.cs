@@ -285,8 +285,8 @@ public class BattleManager : MonoBehaviour
     
     public void SpawnBlockBoss()
     {
-        BattleObject blockBoss = ManagerEssential.Entity.CreateBattleObject(103, BattleOwner.Enemy, CamCenter - 
-            10f - 2f, 2f, m_BossEncounterCount, m_BossEncounterCount);
+        BattleObject blockBoss = ManagerEssential.Entity.CreateBattleObject(GameConstants.ENEMY_BOSS_INDEX, BattleOwner.Enemy, CamCenter - 
+            GameConstants.FIELD_SUMMON_POINT - 2f, 2f, m_BossEncounterCount, m_BossEncounterCount);
         if(m_BlockBossList.ContainsKey(m_BossEncounterCount))
         {
             Debug.Log("Boss Count Confused");
@@ -335,8 +335,8 @@ public class BattleManager : MonoBehaviour
         m_LanguagePopupList.value = m_LanguagePopupList.items[ManagerEssential.CountryCode];
         m_LanguageInitialized = true;
         
-        m_CurrentIronLabel.text = String.Format("{0:0}", DataManagerEssential.Saves.Iron);
-        m_CurrentWheatLabel.text = String.Format("{0:0}", DataManagerEssential.Saves.Glory);
+        m_CurrentIronLabel.text = String.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, DataManagerEssential.Saves.Iron);
+        m_CurrentWheatLabel.text = String.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, DataManagerEssential.Saves.Glory);
         
         if(DataManagerEssential.Saves.HasUnprocessedResult)
         {
@@ -363,7 +363,7 @@ public class BattleManager : MonoBehaviour
         int tutorialPlayed = PlayerPrefs.GetInt("TutorialPlayed", 0);
         m_TutorialPlayed = tutorialPlayed > 0;
         
-        m_LastStageCleared = DataManagerEssential.Saves.IsStageCleared(13);
+        m_LastStageCleared = DataManagerEssential.Saves.IsStageCleared(GameConstants.LAST_STAGE_INDEX);
         
         if (!m_OpeningPlayed)
         {
@@ -399,17 +399,17 @@ public class BattleManager : MonoBehaviour
             m_ModePopupInitialized = false;
             m_ModePopupList.gameObject.SetActive(true);
             m_ModePopupList.items.Clear();
-            m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(67));
-            m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(68));
+            m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(GameConstants.TEXT_TUTORIAL_MODE));
+            m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(GameConstants.TEXT_STORY_MODE));
             m_ForceToPlayTutorial = false;
             
-            m_ModePopupList.value = DataManagerEssential.Profiles.GetString(68);
+            m_ModePopupList.value = DataManagerEssential.Profiles.GetString(GameConstants.TEXT_STORY_MODE);
             
             if (m_LastStageCleared)
             {
                 m_InStoryMode = false;
-                m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(69));
-                m_ModePopupList.value = DataManagerEssential.Profiles.GetString(69);
+                m_ModePopupList.AddItem(DataManagerEssential.Profiles.GetString(GameConstants.TEXT_INFINITE_MODE));
+                m_ModePopupList.value = DataManagerEssential.Profiles.GetString(GameConstants.TEXT_INFINITE_MODE);
             }
             
             m_ModePopupInitialized = true;
@@ -442,17 +442,17 @@ public class BattleManager : MonoBehaviour
         if(!m_ModePopupInitialized)
             return;
         
-        if(UIPopupList.current.value == DataManagerEssential.Profiles.GetString(67))
+        if(UIPopupList.current.value == DataManagerEssential.Profiles.GetString(GameConstants.TEXT_TUTORIAL_MODE))
         {
             m_InStoryMode = true;
             m_ForceToPlayTutorial = true;
         }
-        else if (UIPopupList.current.value == DataManagerEssential.Profiles.GetString(68))
+        else if (UIPopupList.current.value == DataManagerEssential.Profiles.GetString(GameConstants.TEXT_STORY_MODE))
         {
             m_InStoryMode = true;
             m_ForceToPlayTutorial = false;
         }
-        else if(UIPopupList.current.value == DataManagerEssential.Profiles.GetString(69))
+        else if(UIPopupList.current.value == DataManagerEssential.Profiles.GetString(GameConstants.TEXT_INFINITE_MODE))
         {
             m_InStoryMode = false;
             m_ForceToPlayTutorial = false;
@@ -518,7 +518,7 @@ public class BattleManager : MonoBehaviour
             { "HeroIndex", SelectedHero }
         });
         
-        GoogleAnalytics.Client.SendEventHit("GameProgress", "BattleStart", startAnalyticsKey, 1, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "BattleStart", startAnalyticsKey, 1, false);
         
         DataManagerEssential.Saves.CreateNewBattleResult(playCount);
         m_IsPreparing = false;
@@ -530,10 +530,10 @@ public class BattleManager : MonoBehaviour
         
         ManagerEssential.Entity.InitBattleEntity();
         
-        m_MyHero = ManagerEssential.Entity.CreateHeroObject(SelectedHero, BattleOwner.Player, -7f, 2f);
+        m_MyHero = ManagerEssential.Entity.CreateHeroObject(SelectedHero, BattleOwner.Player, GameConstants.FIELD_HERO_SPAWN_POSITION, 2f);
         
         HeroProfile heroProfile = DataManagerEssential.Profiles.Hero(SelectedHero);
-        GoogleAnalytics.Client.SendEventHit("GameProgress", "SelectedHero", heroProfile.m_Name, -1, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "SelectedHero", heroProfile.m_Name, -1, false);
         
         m_MyHero.m_IsHero = true;
         
@@ -576,7 +576,7 @@ public class BattleManager : MonoBehaviour
             for(int j = 0; j < 5; ++j)
             {
                 ManagerEssential.Entity.CreateBattleObject(Manager.Puzzle.GetWeaponIndex(), BattleOwner.Player, RunMeter - 
-                    10f - 0.5f * i, j);
+                    GameConstants.FIELD_SUMMON_POINT - 0.5f * i, j);
             }
         }
     }
@@ -628,9 +628,9 @@ public class BattleManager : MonoBehaviour
     private void SetNextVillage()
     {
         if (RunMeter < 0)
-            m_NextVillageAt = 51f;
+            m_NextVillageAt = GameConstants.ENEMY_VILLAGE_GAP;
         else
-            m_NextVillageAt += 51f;
+            m_NextVillageAt += GameConstants.ENEMY_VILLAGE_GAP;
         
         if(m_InStoryMode)
         {
@@ -679,8 +679,8 @@ public class BattleManager : MonoBehaviour
         
         if (m_IsPreparing)
         {
-            m_CurrentIronLabel.text = String.Format("{0:0}", DataManagerEssential.Saves.Iron);
-            m_CurrentWheatLabel.text = String.Format("{0:0}", DataManagerEssential.Saves.Glory);
+            m_CurrentIronLabel.text = String.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, DataManagerEssential.Saves.Iron);
+            m_CurrentWheatLabel.text = String.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, DataManagerEssential.Saves.Glory);
             return;
         }
         
@@ -740,7 +740,7 @@ public class BattleManager : MonoBehaviour
         }
         
         if (!m_TutorialController.isActiveAndEnabled && RunMeter >= m_NextVillageAt - 
-            10f - 3f)
+            GameConstants.FIELD_RIGHT_END - 3f)
         {
             m_SpawnCount++;
             
@@ -895,7 +895,7 @@ public class BattleManager : MonoBehaviour
             return;
         }
         
-        RunMeter = m_MyHero.Position.x - -7f;
+        RunMeter = m_MyHero.Position.x - GameConstants.FIELD_HERO_SPAWN_POSITION;
         
         Vector3 cam = new Vector3(0, 4f, -100f);
         cam.x = m_MyHero.Position.x + m_MyHero.m_WeaponProfile.m_AttackRangeMax;
@@ -927,7 +927,7 @@ public class BattleManager : MonoBehaviour
         m_BattleProgress = false;
         m_IsVictory = true;
         
-        GoogleAnalytics.Client.SendEventHit("GameProgress", "GameEnd", "Victory", (int)RunMeter, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "GameEnd", "Victory", (int)RunMeter, false);
         
         SetShowResult();
     }
@@ -939,7 +939,7 @@ public class BattleManager : MonoBehaviour
         
         m_SkyBox.color = new Color(1, 0, 0, 0);
         
-        GoogleAnalytics.Client.SendEventHit("GameProgress", "GameEnd", "GameOver", (int)RunMeter, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "GameEnd", "GameOver", (int)RunMeter, false);
         
         Vector3 heroPos = m_MyHero.Visual.GetNGUIPosition(m_MyHero.Position);
         m_InBattleUIController.StartHeroDeathCinematic(heroPos);
@@ -997,7 +997,7 @@ public class BattleManager : MonoBehaviour
                     m_InBattleUIController.StartPointVictoryCinematic(mapPointProfile.m_PointNameIndex, mapPointProfile.m_RewardWheat);
                     DataManagerEssential.Saves.StageClear(m_LastSpawnedMapPointIndex);
                     
-                    if (m_LastSpawnedMapPointIndex == 13)
+                    if (m_LastSpawnedMapPointIndex == GameConstants.LAST_STAGE_INDEX)
                     {
                         Victory();
                     }
@@ -1035,11 +1035,11 @@ public class BattleManager : MonoBehaviour
     
     static bool PlayUnityVideoAd (Action onFinished)
     {
-        if(Advertisement.IsReady ("rewardedVideoZone"))
+        if(Advertisement.IsReady (GameConstants.UNITY_ADS_VIDEOREWARD_ZONE))
         {
             bool resultBool = true;
             
-            Advertisement.Show ("rewardedVideoZone", new ShowOptions {
+            Advertisement.Show (GameConstants.UNITY_ADS_VIDEOREWARD_ZONE, new ShowOptions {
                 resultCallback = result =>
                 {
                     switch (result)
@@ -1098,7 +1098,7 @@ public class BattleManager : MonoBehaviour
         m_TutorialController.gameObject.SetActive(false);
         m_InTutorialMode = false;
         
-        GoogleAnalytics.Client.SendEventHit("GameProgress", "GameEnd", "Retreat", (int)RunMeter, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "GameEnd", "Retreat", (int)RunMeter, false);
         SetShowResult();
     }
     

@@ -145,7 +145,7 @@ public class BattleObject : LogicObject
     {
         get
         {
-            return( Position.x > Manager.Battle.CamCenter - 9 && Position.x < Manager.Battle.CamCenter + 9f );
+            return( Position.x > Manager.Battle.CamCenter - GameConstants.FIELD_ENEMY_SHOW_RANGE && Position.x < Manager.Battle.CamCenter + GameConstants.FIELD_ENEMY_SHOW_RANGE );
         }
     }
 
@@ -232,9 +232,9 @@ public class BattleObject : LogicObject
         List<BattleObject>  inArea  = ManagerEssential.Entity.GetBattleObjectInCircle( EnemyCode, target, radius );
         int count   = inArea.Count;
 
-        if( count > 8 )
+        if( count > GameConstants.MAX_AREAL_TARGETCOUNT )
         {
-            count   = 8;
+            count   = GameConstants.MAX_AREAL_TARGETCOUNT;
         }
 
         for( int i = 0; i < count; ++i )
@@ -308,7 +308,7 @@ public class BattleObject : LogicObject
     public float CalcAggro( BattleObject target )
     {
         float dX        = Position.x - target.Position.x;
-        float dY        = ( Position.y - target.Position.y ) * 0f;
+        float dY        = ( Position.y - target.Position.y ) * GameConstants.AGGRO_Y_PENALTY;
         
         float dX2       = dX * dX;
         float dY2       = dY + dY;
@@ -323,7 +323,7 @@ public class BattleObject : LogicObject
         float aggro     = dX2 + dY2;
         aggro   += GameFormula.AggroPointByAttackers( attackCount );
 
-        float blockAggro    = ( target.m_CanAttack ) ? 0f : 100f;
+        float blockAggro    = ( target.m_CanAttack ) ? 0f : GameConstants.AGGRO_CANNOT_ATTACK_PENALTY;
 
         aggro   += blockAggro;
         aggro   *= target.m_AggroMultiplier;

@@ -100,9 +100,9 @@ public class BlockArmyVisual : MonoBehaviour {
 
     void ModArmy()
     {
-        if (m_Childs.Count < 5)
+        if (m_Childs.Count < GameConstants.MAX_ARMY_ON_BLOCK)
         {
-            int maxindex = Mathf.Min(m_Block.m_SummonData.Count , 5);
+            int maxindex = Mathf.Min(m_Block.m_SummonData.Count , GameConstants.MAX_ARMY_ON_BLOCK);
             while (m_Childs.Count < maxindex)
             {
                 SummonData data = m_Block.m_SummonData[m_Childs.Count];

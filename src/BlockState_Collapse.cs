@@ -32,7 +32,7 @@ public class BlockState_Collapse : BlockState
 
     public override Type OnState()
     {
-        m_Block.Position = Vector2.MoveTowards(m_Block.Position, m_TargetVector, 20.0f * Time.deltaTime);
+        m_Block.Position = Vector2.MoveTowards(m_Block.Position, m_TargetVector, GameConstants.BLOCK_FALLING_SPEED * Time.deltaTime);
         if (m_Block.Position == m_TargetVector)
             return typeof(BlockState_Stable);
 

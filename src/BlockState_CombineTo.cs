@@ -16,7 +16,7 @@ public class BlockState_CombineTo : BlockState
 
     public override Type OnState()
     {
-        m_Block.Position = Vector2.MoveTowards(m_Block.Position, m_TargetPos, 15.0f * Time.deltaTime);
+        m_Block.Position = Vector2.MoveTowards(m_Block.Position, m_TargetPos, GameConstants.BLOCK_COMBINE_SPEED * Time.deltaTime);
         if (m_Block.Position == m_TargetPos)
             return typeof(BlockState_ReadyToRemove);
 

@@ -51,7 +51,7 @@ public class BlockState_Summon : BlockState
                 ManagerEssential.Entity.CreateBattleObject(
                     gearProfile.m_UnitIndex,
                     BattleOwner.Player,
-                    Manager.Battle.CamCenter - 10.0f,
+                    Manager.Battle.CamCenter - GameConstants.FIELD_SUMMON_POINT,
                     xDirStartPosition,
                     lvUp,
                     armorUp);

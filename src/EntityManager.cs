@@ -112,7 +112,7 @@ public class EntityManager : EntityManagerEssential
 		BlockType type = BlockType.Empty;
 		int index = 1;
 		float rand = UnityEngine.Random.Range(0f, 1f);
-		if (rand < 0.32f)
+		if (rand < GameConstants.FARMER_BLOCK_RATIO)
 		{
 			type = BlockType.Farmer;
 			index = 1;
@@ -284,7 +284,7 @@ public class EntityManager : EntityManagerEssential
 
 			m_BattleObjects.Add(battleObject);
 
-			if (profId == 103) // Boss profile index
+			if (profId == GameConstants.ENEMY_BOSS_INDEX)
 			{
 				m_BossObject = battleObject;
 			}

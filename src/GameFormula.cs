@@ -40,13 +40,13 @@ public class GameFormula
         {
             for (int i = m_UpgradeCostList.Count; i <= lv; i++)
             {
-                int cycle = Mathf.FloorToInt(i / 5);
+                int cycle = i / GameConstants.UPGRADE_COST_STEP;
                 int upgradePoint = 0;
                 for (int j = 1; j <= cycle; j++)
                 {
                     upgradePoint += j;
                 }
-                m_UpgradeCostList.Add((i + 1) * (cycle + 1) - upgradePoint * 5);
+                m_UpgradeCostList.Add((i + 1) * (cycle + 1) - upgradePoint * GameConstants.UPGRADE_COST_STEP);
             }
         }
         return m_UpgradeCostList[lv];

@@ -42,11 +42,11 @@ public class GearUpgradeButton : MonoBehaviour
         {
             case UpgradeType.GearHitPoint:
             {
-                m_CurrentValueLabel.text = string.Format("{0:0}", GameFormula.GearMaxHitPoint(m_GearIndex, 0));
+                m_CurrentValueLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.GearMaxHitPoint(m_GearIndex, 0));
             } break;
             case UpgradeType.GearStrength:
             {
-                m_CurrentValueLabel.text = string.Format("{0:0}", GameFormula.GearStrength(m_GearIndex, 0));
+                m_CurrentValueLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.GearStrength(m_GearIndex, 0));
             } break;
         }
 
@@ -55,7 +55,7 @@ public class GearUpgradeButton : MonoBehaviour
         {
             color = "[ff0000]";
         }
-        m_CostLabel.text = string.Format(color + "{0:0}", GameFormula.GetUpgradeCost(m_GearIndex, m_Type));
+        m_CostLabel.text = string.Format(color + GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.GetUpgradeCost(m_GearIndex, m_Type));
     }
 
     public void OnClick()

@@ -33,7 +33,7 @@ public class HeroListController : MonoBehaviour {
 			m_Contents[i].UpdateChanges();
             badgeCount += m_Contents[i].IsClickable > 0 ? 1 : 0;
 		}
-        m_BadgeLabel.text = string.Format("{0:0}", badgeCount);
+        m_BadgeLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, badgeCount);
         m_LabelTween.gameObject.SetActive(badgeCount > 0);
     }
 }

@@ -166,7 +166,7 @@ public class HeroUpgradeBox : MonoBehaviour
                 m_LockedWidget.gameObject.SetActive(false);
                 m_PriceWidget.gameObject.SetActive(true);
 
-                m_PriceLabel.text = string.Format("{0:#,##0}", m_HeroProfile.m_IronCost);
+                m_PriceLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE, m_HeroProfile.m_IronCost);
             }
 
             m_ActiveWidget.gameObject.SetActive(false);

@@ -191,7 +191,7 @@ public class InBattleUIController : MonoBehaviour
 		m_PopupObjects[1].SetActive(true);
 		m_PopupTimers[1] = 2;
 		m_PointVictoryNameLabel.text = string.Format(DataManagerEssential.Profiles.GetString (m_MapPointVictoryFormatIndex),DataManagerEssential.Profiles.GetString (strKey));
-		m_PointVictoryRewardLabel.text = string.Format ("{0:0}",reward);
+		m_PointVictoryRewardLabel.text = string.Format (GameConstants.STRING_FORMAT_SIMPLE_NUMBER,reward);
 	}
 
 	public void StartPointVictoryCinematic(string infiniteName, int reward)
@@ -199,7 +199,7 @@ public class InBattleUIController : MonoBehaviour
 		m_PopupObjects[1].SetActive(true);
 		m_PopupTimers[1] = 2;
 		m_PointVictoryNameLabel.text = string.Format(DataManagerEssential.Profiles.GetString (m_MapPointVictoryFormatIndex),infiniteName);
-		m_PointVictoryRewardLabel.text = string.Format ("{0:0}",reward);
+		m_PointVictoryRewardLabel.text = string.Format (GameConstants.STRING_FORMAT_SIMPLE_NUMBER,reward);
 	}
 
 	public void StartBlockBossAppearCinematic()
@@ -251,7 +251,7 @@ public class InBattleUIController : MonoBehaviour
 
 	public void SetRunMeterLabel(float amount)
 	{
-		m_RunMeterLabel.text = string.Format("{0:#,0}m",amount);
+		m_RunMeterLabel.text = string.Format(GameConstants.STRING_FORMAT_PROGRESS_METER,amount);
 	}
 
 	public void UpdateHeroPortrait()
@@ -269,8 +269,8 @@ public class InBattleUIController : MonoBehaviour
 
 	public void UpdateEarningResourceLabels()
 	{
-		m_EarnGloryLabel.text = string.Format("{0:#,##0}",Manager.Battle.Glory);
-		m_EarnIronLabel.text = string.Format("{0:#,##0}",Manager.Battle.Iron);
+		m_EarnGloryLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE,Manager.Battle.Glory);
+		m_EarnIronLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE,Manager.Battle.Iron);
 	}
 
 	public void UpdateHeroHPBar()

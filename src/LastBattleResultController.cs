@@ -17,8 +17,8 @@ public class LastBattleResultController : MonoBehaviour
 		m_ShowIron = 0;
 		m_TargetGlory = gloryValue;
 		m_TargetIron = ironValue;
-		m_GloryValueLabel.text = string.Format ("{0:#,##0}",0);
-		m_IronValueLabel.text = string.Format ("{0:#,##0}",0);
+		m_GloryValueLabel.text = string.Format (GameConstants.STRING_FORMAT_RESOURCE,0);
+		m_IronValueLabel.text = string.Format (GameConstants.STRING_FORMAT_RESOURCE,0);
 		StartCoroutine ("StartValueChange");
 	}
 
@@ -30,7 +30,7 @@ public class LastBattleResultController : MonoBehaviour
 			if (m_ShowGlory>m_TargetGlory){
 				m_ShowGlory = m_TargetGlory;
 			}
-			m_GloryValueLabel.text = string.Format ("{0:#,##0}",Mathf.FloorToInt(m_ShowGlory));
+			m_GloryValueLabel.text = string.Format (GameConstants.STRING_FORMAT_RESOURCE,Mathf.FloorToInt(m_ShowGlory));
 			
 			yield return new WaitForEndOfFrame();
 		}
@@ -41,7 +41,7 @@ public class LastBattleResultController : MonoBehaviour
 			if (m_ShowIron>m_TargetIron){
 				m_ShowIron = m_TargetIron;
 			}
-			m_IronValueLabel.text = string.Format ("{0:#,##0}",Mathf.FloorToInt(m_ShowIron));
+			m_IronValueLabel.text = string.Format (GameConstants.STRING_FORMAT_RESOURCE,Mathf.FloorToInt(m_ShowIron));
 			
 			yield return new WaitForEndOfFrame();
 		}

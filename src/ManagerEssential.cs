@@ -192,7 +192,7 @@ public class ManagerEssential : MonoBehaviour
     public void OnGameServiceConnected()
     {
         m_GameServiceResponsed = true;
-        PlayerPrefs.SetInt("GameServiceAvailable", 1);
+        PlayerPrefs.SetInt(GameConstants.GAMESERVICE_AVAILABLE, 1);
         Debug.Log("GameService Connected");
     }
 
@@ -231,7 +231,7 @@ public class ManagerEssential : MonoBehaviour
         m_LoadingObject.SetActive(true);
         if (Application.isMobilePlatform)
         {
-            int gameService = PlayerPrefs.GetInt("GameServiceAvailable", 0);
+            int gameService = PlayerPrefs.GetInt(GameConstants.GAMESERVICE_AVAILABLE, 0);
             if (gameService > 0)
             {
                 UM_GameServiceManager.OnPlayerConnected += OnGameServiceConnected;

@@ -54,16 +54,16 @@ public class MapController : MonoBehaviour
 		MapPointProfile mapPointProfile = DataManagerEssential.Profiles.m_MapProfileDicts[index];
 		m_NameLabel.SetKey(mapPointProfile.m_PointNameIndex);
 		m_DescLabel.SetKey(mapPointProfile.m_PointDescIndex);
-		m_DistanceLabel.text = string.Format("{0:#,0}m",mapPointProfile.m_RunMeter);
+		m_DistanceLabel.text = string.Format(GameConstants.STRING_FORMAT_PROGRESS_METER,mapPointProfile.m_RunMeter);
 		m_RewardWidget.SetActive(mapPointProfile.m_RewardWheat>0);
-		m_RewardLabel.text = string.Format ("{0:0}", mapPointProfile.m_RewardWheat);
+		m_RewardLabel.text = string.Format (GameConstants.STRING_FORMAT_SIMPLE_NUMBER, mapPointProfile.m_RewardWheat);
 		m_SelectedMapPoint = index;
 	}
 
 	public void UpdateRecord()
 	{
 		bool isAllComplete = false;
-		m_DistanceRecordLabel.text = string.Format("{0:#,0}m", DataManagerEssential.Saves.RecordDistance);
+		m_DistanceRecordLabel.text = string.Format(GameConstants.STRING_FORMAT_PROGRESS_METER, DataManagerEssential.Saves.RecordDistance);
 		for (int i=0;i<m_MapPoints.Count;i++){
 			int pointStatus = DataManagerEssential.Saves.StageStatus(m_MapPoints[i].Index);
 			if (isAllComplete==true){

@@ -86,7 +86,7 @@ public class MenuUIController : MonoBehaviour
 	public void ShowLeaderBoard()
 	{
 		if (SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate == UM_ConnectionState.CONNECTED) {
-			SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI("FurthestRun");
+			SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI(GameConstants.RUN_LEADERBOARD);
 
 		}else{
 			SA_Singleton<UM_GameServiceManager>.Instance.Connect();

@@ -259,7 +259,7 @@ public class NGUIBlockVisual : MonoBehaviour {
                 }
                 break;
             case BlockType.Army:
-                if (m_Block.m_SummonData.Count >= 5)
+                if (m_Block.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
                 {
                     Color c = m_BlockTopColor.color;
                     c.a = Manager.Puzzle.m_PuzzleBoard.m_ActivatedAlpha;
@@ -293,7 +293,7 @@ public class NGUIBlockVisual : MonoBehaviour {
 
     public Vector3 DrawPosition()
     {
-       return new Vector3((m_Block.Position.x - 2.0f) * 200.0f , 50.0f + 200.0f * m_Block.Position.y , 0.0f);
+       return new Vector3((m_Block.Position.x - 2.0f) * GameConstants.TILE_WIDTH , 50.0f + GameConstants.TILE_HEIGHT * m_Block.Position.y , 0.0f);
     }
 
     public void ReturnObject()

@@ -65,7 +65,7 @@ public class ObjectVisual : MonoBehaviour
     public Vector3 GetWorldPosition( Vector2 position )
     {
         float   myDistance  = Manager.Battle.CamCenter - position.x;
-        float   offsetX     = myDistance * 0.125f * 0.5f;
+        float   offsetX     = myDistance * GameConstants.FIELD_LENGTH_COEFFICIENT * 0.5f;
 
         float   weight      = ( position.x - Manager.Battle.CamCenter ) * 0.01f + position.y;
         Vector3 currentPos  = new Vector3( position.x + position.y * offsetX, position.y, weight );

@@ -57,7 +57,7 @@ public class ProfileDataAssetEssential : ScriptableObject
 		{
 			StringProfile tempProfile = m_StringProfiles [i];
 			// The index is zero-padded to six digits. For example, 42 gives "Moonshine_000042".
-			string key = string.Format ("Moonshine_{0:000000}", tempProfile.m_Index);
+			string key = string.Format (GameConstants.STRING_FORMAT_LOCALIZATION_KEY, tempProfile.m_Index);
 			string[] values = new string[] { tempProfile.m_English, tempProfile.m_Korean, tempProfile.m_Japanese };
 
 			// The Localization table and m_KeyDicts are only filled in play mode. The per-language

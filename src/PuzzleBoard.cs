@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class PuzzleBoard : MonoBehaviour
 {
-    public PuzzleSlot[,] m_PuzzleSlots = new PuzzleSlot[5,5];
+    public PuzzleSlot[,] m_PuzzleSlots = new PuzzleSlot[GameConstants.BOARD_WIDTH,GameConstants.BOARD_HEIGHT];
 
     #region ANIMATIONS
     public Animation m_ColorAnim;
@@ -62,9 +62,9 @@ public class PuzzleBoard : MonoBehaviour
 
     private void GraveTestInit()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 m_PuzzleSlots[j, i] = ManagerEssential.Entity.CreatePuzzleSlot(j, i);
                 if (j % 2 == (i % 2))
@@ -81,9 +81,9 @@ public class PuzzleBoard : MonoBehaviour
 
     private void ArmyTestInit()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 m_PuzzleSlots[j, i] = ManagerEssential.Entity.CreatePuzzleSlot(j, i);
 
@@ -111,9 +111,9 @@ public class PuzzleBoard : MonoBehaviour
 
     private void TutorialInit()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 m_PuzzleSlots[j, i] = ManagerEssential.Entity.CreatePuzzleSlot(j, i);
                 BlockColor color = BlockColor.Green;
@@ -148,9 +148,9 @@ public class PuzzleBoard : MonoBehaviour
 
     private void NormalInit()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 m_PuzzleSlots[j, i] = ManagerEssential.Entity.CreatePuzzleSlot(j, i);
             }
@@ -169,13 +169,13 @@ public class PuzzleBoard : MonoBehaviour
     {
         if (a_x == b_x && a_y == b_y)
             return true;
-        if (a_x < 0 || a_x >= 5)
+        if (a_x < 0 || a_x >= GameConstants.BOARD_WIDTH)
             return false;
-        if (a_y < 0 || a_y >= 5)
+        if (a_y < 0 || a_y >= GameConstants.BOARD_HEIGHT)
             return false;
-        if (b_x < 0 || b_x >= 5)
+        if (b_x < 0 || b_x >= GameConstants.BOARD_WIDTH)
             return false;
-        if (b_y < 0 || b_y >= 5)
+        if (b_y < 0 || b_y >= GameConstants.BOARD_HEIGHT)
             return false;
 
         if (m_PuzzleSlots[a_x, a_y] == null)
@@ -191,9 +191,9 @@ public class PuzzleBoard : MonoBehaviour
         if (m_PuzzleSlots[b_x, b_y].m_ReservedBlock.CurrentState(0) != typeof(BlockState_Stable))
             return false;
 
-        if (m_PuzzleSlots[a_x, a_y].m_ReservedBlock.Type == BlockType.Army && m_PuzzleSlots[a_x, a_y].m_ReservedBlock.m_SummonData.Count >= 5)
+        if (m_PuzzleSlots[a_x, a_y].m_ReservedBlock.Type == BlockType.Army && m_PuzzleSlots[a_x, a_y].m_ReservedBlock.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
             return false;
-        if (m_PuzzleSlots[b_x, b_y].m_ReservedBlock.Type == BlockType.Army && m_PuzzleSlots[b_x, b_y].m_ReservedBlock.m_SummonData.Count >= 5)
+        if (m_PuzzleSlots[b_x, b_y].m_ReservedBlock.Type == BlockType.Army && m_PuzzleSlots[b_x, b_y].m_ReservedBlock.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
             return false;
 
         if (m_PuzzleSlots[a_x, a_y].m_ReservedBlock.Type == BlockType.Ingot && m_PuzzleSlots[a_x, a_y].m_ReservedBlock.Index >= 5)
@@ -240,7 +240,7 @@ public class PuzzleBoard : MonoBehaviour
         if (!Manager.Battle.CanPuzzleProgress)
             return;
 
-        if (x < 0 || x >= 5 || y < 0 || y >= 5)
+        if (x < 0 || x >= GameConstants.BOARD_WIDTH || y < 0 || y >= GameConstants.BOARD_HEIGHT)
             return;
 
         if (m_PuzzleSlots[x, y].IsEmpty)
@@ -267,7 +267,7 @@ public class PuzzleBoard : MonoBehaviour
                 // 한개짜리 병사 블럭이 눌린 상태라면 소환!
                 if (m_FloodFillSlots.Count == 1)
                 {
-                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= 5)
+                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
                     {
                         m_PuzzleSlots[x, y].SummonArmy();
                         ManagerEssential.Audio.PlayOneShot("Army@Collect");
@@ -283,7 +283,7 @@ public class PuzzleBoard : MonoBehaviour
                         m_PuzzleSlots[target_x, target_y].CombineTo();
                     }
 
-                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= 5)
+                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
                         ManagerEssential.Audio.PlayOneShot("Army@Complete");
                     else
                         ManagerEssential.Audio.PlayOneShot("Army@Combine");
@@ -404,7 +404,7 @@ public class PuzzleBoard : MonoBehaviour
                         m_PuzzleSlots[target_x, target_y].CombineTo();
                     }
 
-                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= 5)
+                    if (m_PuzzleSlots[x, y].m_ReservedBlock.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK)
                         ManagerEssential.Audio.PlayOneShot("Army@Complete");
                     else
                         ManagerEssential.Audio.PlayOneShot("Army@Birth");
@@ -534,10 +534,10 @@ public class PuzzleBoard : MonoBehaviour
 
     public bool CheckInBoard(int x, int y)
     {
-        if (x < 0 || x >= 5)
+        if (x < 0 || x >= GameConstants.BOARD_WIDTH)
             return false;
 
-        if (y < 0 || y >= 5)
+        if (y < 0 || y >= GameConstants.BOARD_HEIGHT)
             return false;
 
         if (m_PuzzleSlots[x, y].m_ReservedBlock == null)
@@ -550,12 +550,12 @@ public class PuzzleBoard : MonoBehaviour
     {
         if (x < 0)
             return;
-        if (x >= 5)
+        if (x >= GameConstants.BOARD_WIDTH)
             return;
 
         if (y < 0)
             return;
-        if (y >= 5)
+        if (y >= GameConstants.BOARD_HEIGHT)
             return;
 
         if (m_PuzzleSlots[x, y].IsEmpty)
@@ -582,15 +582,15 @@ public class PuzzleBoard : MonoBehaviour
     public void CheckStability()
     {
         m_IsStable = true;
-        for(int i = 0; i < 5; i++)
+        for(int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
             if (!m_IsStable)
             {
-                i = 5;
+                i = GameConstants.BOARD_HEIGHT;
                 break;
             }
 
-            for(int j = 0; j < 5; j++)
+            for(int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 if (!m_IsStable)
                     break;
@@ -612,9 +612,9 @@ public class PuzzleBoard : MonoBehaviour
         bool onAlert = false;
         bool noMatch = true;
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < GameConstants.BOARD_HEIGHT; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < GameConstants.BOARD_WIDTH; j++)
             {
                 Block block = m_PuzzleSlots[j, i].m_ReservedBlock;
                 anyActive = anyActive | block.IsDirectlyConnected;
@@ -628,7 +628,7 @@ public class PuzzleBoard : MonoBehaviour
                         onAlert = onAlert | (block.Index >= 5);
                         break;
                     case BlockType.Army:
-                        onAlert = onAlert | (block.m_SummonData.Count >= 5);
+                        onAlert = onAlert | (block.m_SummonData.Count >= GameConstants.MAX_ARMY_ON_BLOCK);
                         break;
                 }
                 if (block.Type != BlockType.Grave && block.Type != BlockType.Boss)
@@ -675,7 +675,7 @@ public class PuzzleBoard : MonoBehaviour
         if (Manager.Battle.CanPuzzleProgress)
         {
             int j = 4;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < GameConstants.BOARD_WIDTH; i++)
             {
                 if (m_PuzzleSlots[i, j] == null) continue;
 

@@ -77,7 +77,7 @@ public class PuzzleSlot : LogicObject
         m_ReservedBlock.Type = BlockType.Army;
         m_ReservedBlock.m_SummonData.AddRange(armyData);
 
-        while (m_ReservedBlock.m_SummonData.Count > 5)
+        while (m_ReservedBlock.m_SummonData.Count > GameConstants.MAX_ARMY_ON_BLOCK)
             m_ReservedBlock.m_SummonData.RemoveAt(m_ReservedBlock.m_SummonData.Count - 1);
 
         m_ReservedBlock.m_Visual.HideAllConnectors();

@@ -92,7 +92,7 @@ public class ResultPanelController : MonoBehaviour
     public void ConfirmDoubled()
     {
         string builder = ManagerEssential.IsAdRemoved ? "Removed" : "Real";
-        GoogleAnalytics.Client.SendEventHit("Monetize", "VideoAds", builder, -1, false);
+        GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_MONETIZE, "VideoAds", builder, -1, false);
         if(m_Result != null)
         {
             m_Result.m_Doubled = true;
@@ -193,8 +193,8 @@ public class ResultPanelController : MonoBehaviour
                 
                 if(m_Result.m_Doubled)
                 {
-                    m_TargetIron = Mathf.FloorToInt((float)m_Result.m_IronGain * 2f);
-                    m_TargetGlory = Mathf.FloorToInt((float)m_Result.m_WheatGain * 2f);
+                    m_TargetIron = Mathf.FloorToInt(m_Result.m_IronGain * 2f);
+                    m_TargetGlory = Mathf.FloorToInt(m_Result.m_WheatGain * 2f);
 
                     m_WatchAdButtons.gameObject.SetActive(false);
                     m_DoubledButtons.gameObject.SetActive(true);
@@ -243,17 +243,17 @@ public class ResultPanelController : MonoBehaviour
             } break; 
         }
         
-        m_Distances.text = string.Format("{0:#,0}m", m_ShowDistance);
+        m_Distances.text = string.Format(GameConstants.STRING_FORMAT_PROGRESS_METER, m_ShowDistance);
 
         if(m_Step >= 4)
         {
-            m_InitialIronLabel.text = string.Format("[ff0000]{0:#,##0}[-]", m_ShowIron);
-            m_InitialWheatLabel.text = string.Format("[ff0000]{0:#,##0}[-]", m_ShowGlory);
+            m_InitialIronLabel.text = string.Format(GameConstants.STRING_FORMAT_RED_RESOURCE, m_ShowIron);
+            m_InitialWheatLabel.text = string.Format(GameConstants.STRING_FORMAT_RED_RESOURCE, m_ShowGlory);
         }
         else
         {
-            m_InitialIronLabel.text = string.Format("{0:#,##0}", m_ShowIron);
-            m_InitialWheatLabel.text = string.Format("{0:#,##0}", m_ShowGlory);
+            m_InitialIronLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE, m_ShowIron);
+            m_InitialWheatLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE, m_ShowGlory);
         }
     }
 
@@ -273,7 +273,7 @@ public class ResultPanelController : MonoBehaviour
             }
         }
 
-        if(!UnityEngine.Advertisements.Advertisement.isInitialized || !UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideoZone"))
+        if(!UnityEngine.Advertisements.Advertisement.isInitialized || !UnityEngine.Advertisements.Advertisement.IsReady(GameConstants.UNITY_ADS_VIDEOREWARD_ZONE))
         {
             m_MakeDoubleButton.GetComponent<BoxCollider>().enabled = false;
             m_MakeDoubleButtonLabel.SetKey("TEXT_BUTTON_MAKEDOUBLE_UNABLE");

@@ -171,7 +171,7 @@ public class SaveDataAsset : ISaveDataAsset
 			if (m_RecordDistance < value) {
 				m_RecordDistance = value;
 				if (UM_GameServiceManager.Instance.ConnectionSate == UM_ConnectionState.CONNECTED) {
-					UM_GameServiceManager.Instance.SubmitScore("FurthestRun", m_RecordDistance);
+					UM_GameServiceManager.Instance.SubmitScore(GameConstants.RUN_LEADERBOARD, m_RecordDistance);
 				}
 			}
 		}
@@ -286,7 +286,7 @@ public class SaveDataAsset : ISaveDataAsset
 				{"AdRemoved", adRemoved},
 				{"SpawnPerSec", spawnFreq}
 			});
-			GoogleAnalytics.Client.SendEventHit("GameProgress", "BattleResult", "SpawnPerMin", (int)(spawnFreq * 60), false);
+			GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_GAME, "BattleResult", "SpawnPerMin", (int)(spawnFreq * 60), false);
 			RecordDistance = (int)m_BattleResult.ShowMeter;
 		}
 	}
@@ -478,7 +478,7 @@ public class SaveDataAsset : ISaveDataAsset
 			bool result = record.DoUpgrade(type);
 			if (result) {
 				HeroProfile profile = DataManagerEssential.Profiles.Hero(heroIndex);
-				GoogleAnalytics.Client.SendEventHit("Upgrades", profile.m_Name, type.ToString(), record.GetUpgradeLv(type), false);
+				GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_UPGRADE, profile.m_Name, type.ToString(), record.GetUpgradeLv(type), false);
 			}
 			return result;
 		}
@@ -500,7 +500,7 @@ public class SaveDataAsset : ISaveDataAsset
 			bool result = record.DoUpgrade(type);
 			if (result) {
 				GearProfile profile = DataManagerEssential.Profiles.Gear(gearIndex);
-				GoogleAnalytics.Client.SendEventHit("Upgrades", profile.m_Name, type.ToString(), record.GetUpgradeLv(type), false);
+				GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_UPGRADE, profile.m_Name, type.ToString(), record.GetUpgradeLv(type), false);
 			}
 			return result;
 		}
@@ -535,7 +535,7 @@ public class SaveDataAsset : ISaveDataAsset
 		if (CanBuyHero(index) && DataManagerEssential.Profiles.m_HeroProfileDicts.TryGetValue(index, out profile)) {
 			SpendResource(ResourceCode.Glory, profile.m_IronCost);
 			m_Heroes[index].ApplyRecruit();
-			GoogleAnalytics.Client.SendEventHit("Upgrades", profile.m_Name, "Unlock", -1, false);
+			GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_UPGRADE, profile.m_Name, "Unlock", -1, false);
 			if (UM_GameServiceManager.HasInstance && !string.IsNullOrEmpty(profile.m_ArchivementName)) {
 				UM_GameServiceManager.Instance.UnlockAchievement(profile.m_ArchivementName);
 			}
@@ -561,7 +561,7 @@ public class SaveDataAsset : ISaveDataAsset
 		if (CanBuyGear(index) && DataManagerEssential.Profiles.m_GearProfileDicts.TryGetValue(index, out profile)) {
 			SpendResource(ResourceCode.Iron, profile.m_IronCost);
 			m_Gears[index].PurchaseGear();
-			GoogleAnalytics.Client.SendEventHit("Upgrades", profile.m_Name, "Unlock", -1, false);
+			GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_UPGRADE, profile.m_Name, "Unlock", -1, false);
 			if (UM_GameServiceManager.HasInstance && !string.IsNullOrEmpty(profile.m_ArchivementName)) {
 				UM_GameServiceManager.Instance.UnlockAchievement(profile.m_ArchivementName);
 			}
@@ -582,7 +582,7 @@ public class SaveDataAsset : ISaveDataAsset
 			m_ResourcesStorage.Add((int)code, 0);
 		}
 		m_ResourcesStorage[(int)code] += amount;
-		GoogleAnalytics.Client.SendEventHit("Resources", "AddResource", code.ToString(), amount, false);
+		GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_RESOURCE, "AddResource", code.ToString(), amount, false);
 		if (Manager.Battle != null) {
 			Manager.Battle.ResourceValueChanged();
 		}
@@ -597,7 +597,7 @@ public class SaveDataAsset : ISaveDataAsset
 			m_ResourcesStorage.Add((int)code, 0);
 		}
 		m_ResourcesStorage[(int)code] -= amount;
-		GoogleAnalytics.Client.SendEventHit("Resources", "SpendResource", code.ToString(), amount, false);
+		GoogleAnalytics.Client.SendEventHit(GameConstants.GA_CATEGORY_RESOURCE, "SpendResource", code.ToString(), amount, false);
 		if (Manager.Battle != null) {
 			Manager.Battle.ResourceValueChanged();
 		}

@@ -78,7 +78,7 @@ public class TutorialController : MonoBehaviour
 
         m_HolePosition = m_CurrentTutorialInfo.m_BoardHolePosition;
 
-        m_MaskHole.transform.localPosition = new Vector3((m_HolePosition.x - 2f) * 200, -390f + m_HolePosition.y * 200, 0f);
+        m_MaskHole.transform.localPosition = new Vector3((m_HolePosition.x - 2f) * GameConstants.TILE_WIDTH, -390f + m_HolePosition.y * GameConstants.TILE_HEIGHT, 0f);
 
         m_ActiveContents.SetContents(m_CurrentTutorialInfo.m_SpriteNames, m_CurrentTutorialInfo.m_ShowBlockSprite,
                                         m_CurrentTutorialInfo.m_DescriptionKey);
@@ -111,7 +111,7 @@ public class TutorialController : MonoBehaviour
 
     void Update()
     {
-        m_MaskHole.transform.localPosition = new Vector3((m_HolePosition.x - 2f) * 200, -390f + m_HolePosition.y * 200, 0f);
+        m_MaskHole.transform.localPosition = new Vector3((m_HolePosition.x - 2f) * GameConstants.TILE_WIDTH, -390f + m_HolePosition.y * GameConstants.TILE_HEIGHT, 0f);
     }
 }
 

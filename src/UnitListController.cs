@@ -42,7 +42,7 @@ public class UnitListController : MonoBehaviour
             enableCount += m_Contents[i].IsClickable;
         }
 
-        m_BadgeLabel.text = string.Format("{0:0}", enableCount);
+        m_BadgeLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, enableCount);
         m_LabelTween.gameObject.SetActive(enableCount > 0);
     }
 }

@@ -133,7 +133,7 @@ public class UnitUpgradeBox : MonoBehaviour {
 			m_PriceWidget.gameObject.SetActive(true);
 			m_ActiveWidget.gameObject.SetActive(false);
 			
-			m_PriceLabel.text = string.Format("{0:#,##0}", m_GearProfile.m_IronCost);
+			m_PriceLabel.text = string.Format(GameConstants.STRING_FORMAT_RESOURCE, m_GearProfile.m_IronCost);
 			
 			m_StrUpgrade.gameObject.SetActive(false);
 			m_HPUpgrade.gameObject.SetActive(false);

@@ -36,10 +36,10 @@ public class UpgradeButton : MonoBehaviour {
 	public void UpdateForChange() {
 		switch(m_Type) {
 		case UpgradeType.HeroHitPoint:
-			m_CurrentValueLabel.text = string.Format("{0:0}", GameFormula.HeroMaxHitPoint(0, m_LastHeroIndex));
+			m_CurrentValueLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.HeroMaxHitPoint(0, m_LastHeroIndex));
 			break;
 		case UpgradeType.HeroStrength:
-			m_CurrentValueLabel.text = string.Format("{0:0}", GameFormula.HeroStrength(0, m_LastHeroIndex));
+			m_CurrentValueLabel.text = string.Format(GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.HeroStrength(0, m_LastHeroIndex));
 			break;
 		case UpgradeType.HeroConstitution:
 			m_CurrentValueLabel.text = string.Format(Localization.Get(GameFormula.GetStringKey(13)), GameFormula.GetRegenValue(GameFormula.HeroConstitution(0, m_LastHeroIndex)));
@@ -51,7 +51,7 @@ public class UpgradeButton : MonoBehaviour {
 			color = "[ff0000]";
 		}
 		
-		m_CostLabel.text = string.Format(color + "{0:0}", GameFormula.GetUpgradeCost(m_LastHeroIndex, m_Type));
+		m_CostLabel.text = string.Format(color + GameConstants.STRING_FORMAT_SIMPLE_NUMBER, GameFormula.GetUpgradeCost(m_LastHeroIndex, m_Type));
 	}
 	
 	public void OnClick() {
