@@ -42,8 +42,8 @@ public class BattleAliveState_Move : BattleAliveState
 
         // Owner 1 heads right, owner 2 left. The 100-unit goal is far enough that the x clamp
         // below decides where the unit stops.
-        int directionY = m_Object.m_Owner == 1 ? 1 : -1;
-        Vector2 targetPosition = m_Object.Position + Vector2.right * directionY * 100;
+        int directionX = m_Object.m_Owner == 1 ? 1 : -1;
+        Vector2 targetPosition = m_Object.Position + Vector2.right * directionX * 100;
 
         // Update the list of surrounding objects
         if (ManagerEssential.Entity.CurrentTick % 4 == m_MyMoveIndex)

@@ -102,9 +102,9 @@ public class HeroUpgradeBox : MonoBehaviour
         m_Lists.Remove(this);
     }
 
-    public void SetIndex(int gearIndex)
+    public void SetIndex(int heroIndex)
     {
-        m_HeroIndex = gearIndex;
+        m_HeroIndex = heroIndex;
         
         m_HeroProfile = DataManagerEssential.Profiles.Hero(m_HeroIndex);
         if(null == m_HeroProfile)

@@ -89,7 +89,7 @@ public class MapPoint : MonoBehaviour
         }
     }
 
-    public void SetPointStatus(int index)
+    public void SetPointStatus(int status)
     {
         bool isCleared = false;
         if(isCleared)
@@ -105,7 +105,7 @@ public class MapPoint : MonoBehaviour
         }
         else
         {
-            if(index == 1)
+            if(status == 1)
             {
                 m_BossAnimation.Play();
                 m_PointSprite.color = Color.black;
