@@ -25,7 +25,7 @@ public class BlockState_Summon : BlockState
         {
             //Make Army
             if (m_SummonData.Count <= m_SummonedCount)
-                continue;;
+                continue;
 
             SummonData _data = m_SummonData[m_SummonedCount];
             float xDirStartPosition = 2.0f;
@@ -72,7 +72,7 @@ public class BlockState_Summon : BlockState
     {
         base.OnEnd();
 
-        List<BattleObject> playerArmy = ManagerEssential.Entity.GetBattleObjectsByOwner(BattleOwner.Player, false);
+        ManagerEssential.Entity.GetBattleObjectsByOwner(BattleOwner.Player, false);
 
     }
 }

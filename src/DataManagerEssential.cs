@@ -7,10 +7,6 @@ public class DataManagerEssential
     protected static ProfileDataAssetEssential m_ProfileAssets;
     protected static ISaveDataAsset m_SaveAssets;
 
-    public DataManagerEssential()
-    {
-    }
-
     public static ProfileDataAsset Profiles
     {
         get

@@ -1,12 +1,9 @@
 using UnityEngine;
 
-public class GameModeSelector : UnityEngine.MonoBehaviour
+public class GameModeSelector : MonoBehaviour
 {
     [SerializeField]
     private UIPopupList m_PopupList;
-    public GameModeSelector()
-    {
-    }
 
     public void OnLocalize()
     {

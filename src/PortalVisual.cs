@@ -4,10 +4,6 @@ public class PortalVisual : ObjectVisual
 {
     public Vector2 m_PortalPosition;
 
-    public PortalVisual()
-    {
-    }
-
     /// <summary>
     /// Takes effect only on a frame where the camera position changes.
     /// </summary>

@@ -12,10 +12,6 @@ public class SampleSaveDataAsset : ISaveDataAsset
 
     Dictionary<int, SaveRecord> m_SaveRecordDicts;
 
-    public SampleSaveDataAsset()
-    {
-    }
-
     public void Init()
     {
         if (ES2.Exists(SAVEFILENAME))
@@ -51,11 +47,11 @@ public class SampleSaveDataAsset : ISaveDataAsset
 
     public void AdjustSaveFileToProfile()
     {
-        if (Equals(m_SaveRecord, null))
+        if (m_SaveRecord == null)
         {
             m_SaveRecord = new SaveRecord();
         }
-        if (Equals(m_SaveRecordDicts, null))
+        if (m_SaveRecordDicts == null)
         {
             m_SaveRecordDicts = new Dictionary<int, SaveRecord>();
         }
@@ -79,8 +75,4 @@ public class SampleSaveDataAsset : ISaveDataAsset
 public class SaveRecord
 {
     public int m_Index;
-
-    public SaveRecord()
-    {
-    }
 }

@@ -86,8 +86,6 @@ public class TutorialController : MonoBehaviour
 
 	public bool ProceedTutorial()
 	{
-        bool res = true;
-		
 		int nextIndex = -1;
         if (m_CurrentTutorialInfo == null)
             nextIndex = 0;
@@ -106,7 +104,7 @@ public class TutorialController : MonoBehaviour
 
         UpdateTutorialContents();
        
-        return res;
+        return true;
 	}
 
     void Update()

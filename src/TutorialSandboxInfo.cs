@@ -26,8 +26,4 @@ public class TutorialSandboxInfo
     /// </summary>
     public int m_QuestType;
     public int m_TargetCount;
-
-    public TutorialSandboxInfo()
-    {
-    }
 }

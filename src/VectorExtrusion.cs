@@ -50,8 +50,8 @@ public class VectorLine : MonoBehaviour
             m_MidPoint = temp.AddComponent<VectorPoint>();
             m_MidPoint.transform.SetParent(transform);
             m_MidPoint.transform.localScale = Vector3.one;
-            // The Vector2 cast leaves z at 0, so the anchors stay in the line's plane.
-            m_MidPoint.transform.localPosition = (Vector2)new Vector2(.15f, -.15f);
+            // A Vector2 leaves z at 0, so the anchors stay in the line's plane.
+            m_MidPoint.transform.localPosition = new Vector2(.15f, -.15f);
             // The mid point needs both handles: Left shapes the first curve and Right shapes the
             // second.
             m_MidPoint.Init(true);
@@ -62,7 +62,7 @@ public class VectorLine : MonoBehaviour
             m_EndPoint = temp.AddComponent<VectorPoint>();
             m_EndPoint.transform.SetParent(transform);    
             m_EndPoint.transform.localScale = Vector3.one;
-            m_EndPoint.transform.localPosition = (Vector2)new Vector2(0f, -.3f);
+            m_EndPoint.transform.localPosition = new Vector2(0f, -.3f);
 
             // The end point only needs Left, because it closes the second curve.
             m_EndPoint.Init (false);

@@ -24,8 +24,4 @@ public class WeaponProfile : Profile
     public Vector2  m_LaunchPoint       = Vector2.zero;
 
     public float    m_AreaRadius        = 3;
-
-    public WeaponProfile()
-    {
-    }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2-4, 7-10, 17 and 19 through the start's scenes, then the rules they rest on.</summary>
+/// <summary>Opening, prepare, march, tutorials, result, retreat, last result, save and warning popup through the start's scenes, then the rules they rest on.</summary>
 public class FlowTests
 {
     static readonly string[] TUTORIAL_PRESSES = { "press 0 0", "press 4 0", "press 2 0", "press 3 0", "press 2 0", "press 2 0" };

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 11-16 and 18 (the prepare screen's lists, map, menu, language, purchases, audio) and the rules they rest on.</summary>
+/// <summary>The prepare screen's lists, map, menu, language, purchases and audio, and the rules they rest on.</summary>
 public class ScreenTests
 {
     static T Find<T>(Func<T, bool> match = null) where T : Object

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Job 21: the tool components, each in a small scene of its own (no game scenes).</summary>
+/// <summary>The tool components, each in a small scene of its own (no game scenes).</summary>
 public class ToolTests : IDisposable
 {
     public ToolTests()
