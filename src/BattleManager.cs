@@ -759,7 +759,7 @@ public class BattleManager : MonoBehaviour
         
         for(int i = 0; i < removeIndex.Count; i++)
         {
-            Vector3 effectPos = m_MyHero.Visual.GetNGUIPosition(m_BlockBossList[removeIndex[i]].Position) + UnityEngine.Vector3.up * 50;
+            Vector3 effectPos = m_MyHero.Visual.GetNGUIPosition(m_BlockBossList[removeIndex[i]].Position) + Vector3.up * 50;
             m_BlockBossList.Remove(removeIndex[i]);
             
             #region GLOBAL_BUFF
